@@ -1,0 +1,189 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Windows;
+using System.Windows.Threading;
+using ICSharpCode.SharpZipLib.Zip;
+using taltaTro.LauncherUpdater.Logic;
+
+namespace taltaTro.LauncherUpdater
+{
+    /// <summary>
+    /// Interaction logic for App.xaml
+    /// </summary>
+    public partial class App
+    {
+        private readonly MainWindow _splashScreen;
+        private string _downloadedUpdateFile;
+        private readonly LauncherSettings _launcherSettings;
+        private readonly int _updateLevel;
+        private bool _isUpdating;
+
+        public App()
+        {
+            try
+            {
+                _splashScreen = new MainWindow();
+                _launcherSettings = new LauncherSettings();
+                var iisDirectory = new IIS6Directory(_launcherSettings.UpdatePage);
+                foreach (var directoryItem in iisDirectory.DirectoryItems)
+                {
+                    if (Path.GetExtension(directoryItem.Filename).ToLower().Equals(".update"))
+                    {
+                        var filenameWithoutExtension = directoryItem.Filename;
+                        _updateLevel = filenameWithoutExtension.Extract("rev", ".").ToInt();
+                        if (_updateLevel > _launcherSettings.UpdateLevel)
+                        {
+                            Update(directoryItem);
+                        }
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                Current.Shutdown(1);
+            }
+
+            StartLauncher();
+        }
+
+        private void StartLauncher()
+        {
+            try
+            {
+                if(_isUpdating) return;
+
+                //Start LauncherHost
+                const string launcherHostFileName = "LauncherHost.exe";
+                var processStartInfo = new ProcessStartInfo(launcherHostFileName);
+                Process.Start(processStartInfo);
+
+                Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action
+                    (
+                    delegate
+                    {
+                        Current.Shutdown(0);
+                    }));
+            }
+            catch (Exception)
+            {
+
+            }
+        }
+
+        private void Update(IISDirectoryItem directoryItem)
+        {
+            try
+            {
+                _isUpdating = true;
+
+                _splashScreen.Show();
+
+                if (!Directory.Exists(_launcherSettings.UpdatePath))
+                {
+                    Directory.CreateDirectory(_launcherSettings.UpdatePath);
+                }
+
+                var wc = new WebClient();
+                var remoteUpdateFile = new Uri(directoryItem.Url + "/" + directoryItem.Filename);
+                _downloadedUpdateFile = Path.Combine(_launcherSettings.UpdatePath, directoryItem.Filename);
+
+                wc.DownloadProgressChanged += WebClientDownloadProgressChanged;
+                wc.DownloadFileCompleted += WebClientDownloadFileCompleted;
+                wc.DownloadFileAsync(remoteUpdateFile, _downloadedUpdateFile);
+            }
+            catch (Exception)
+            {
+
+            }
+        }
+
+        private void WebClientDownloadFileCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
+        {
+            try
+            {
+                _splashScreen.Dispatcher.Invoke(DispatcherPriority.Send, new Action(() => _splashScreen.Hide()));
+
+                UnZip(_downloadedUpdateFile, ".");
+
+                if (File.Exists(_downloadedUpdateFile))
+                {
+                    File.Delete(_downloadedUpdateFile);
+                }
+
+                _launcherSettings.UpdateLevel = _updateLevel;
+                _launcherSettings.Save();
+
+                _isUpdating = false;
+
+                StartLauncher();
+
+                Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action
+                                                                         (
+                                                                         delegate
+                                                                             {
+                                                                                 Current.Shutdown(0);
+                                                                             }));
+            }
+            catch (Exception)
+            {
+                Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action
+                                                                         (
+                                                                         delegate
+                                                                             {
+                                                                                 Current.Shutdown(1);
+                                                                             }));
+            }
+        }
+
+        private void WebClientDownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
+        {
+            _splashScreen.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() => _splashScreen.Progress.Value = e.ProgressPercentage));
+        }
+
+        private static void UnZip(string zipFile, string destinationFolder)
+        {
+            using (var fileStream = new FileStream(zipFile, FileMode.Open, FileAccess.Read))
+            {
+                using (var inStream = new ZipInputStream(fileStream))
+                {
+                    while (true)
+                    {
+                        var entry = inStream.GetNextEntry();
+                        if (entry == null) break;
+
+                        using (var fileOut = new FileStream(GetEntryPath(destinationFolder, entry.Name), FileMode.Create, FileAccess.Write))
+                        {
+                            int size;
+                            var data = new byte[entry.Size];
+                            do
+                            {
+                                size = inStream.Read(data, 0, data.Length);
+                                fileOut.Write(data, 0, size);
+
+                            } while (size > 0);
+                        }
+                    }
+                }
+            }
+        }
+
+        private static string GetEntryPath(string destinationFolder, string entryName)
+        {
+            var basePath = Path.GetFullPath(string.IsNullOrEmpty(destinationFolder) ? "." : destinationFolder);
+            if (!basePath.EndsWith(Path.DirectorySeparatorChar.ToString()))
+            {
+                basePath += Path.DirectorySeparatorChar;
+            }
+
+            var fullPath = Path.GetFullPath(Path.Combine(basePath, entryName));
+            if (!fullPath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase))
+            {
+                throw new InvalidDataException("Zip entry lies outside the destination folder: " + entryName);
+            }
+
+            return fullPath;
+        }
+    }
+}

@@ -1,0 +1,51 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace taltaTro.LauncherUpdater.Logic
+{
+    public class IIS6Directory : IISDirectory
+    {
+        public IIS6Directory(string url)
+            : base(url)
+        {
+        }
+
+        protected override void ParseStream(string url, string stringStream, List<IISDirectoryItem> directoryItems)
+        {
+            var data = stringStream;
+            foreach (var item in data.Split(new[] { "</A><br>" }, StringSplitOptions.None))
+            {
+                var itemHref = item.Extract("<A HREF=\"", "\"");
+                if (!itemHref.Contains("/")) continue;
+
+                var filename = Path.GetFileName(itemHref);
+                if (string.IsNullOrEmpty(filename)) continue;
+
+                var infoline = item.Extract("<br>", "<A HREF=");
+                var iisDirectoryItem = new IISDirectoryItem { Filename = filename, Url = url };
+                AddExtraInformations(iisDirectoryItem, infoline);
+
+                directoryItems.Add(iisDirectoryItem);
+            }
+        }
+
+        private static void AddExtraInformations(IISDirectoryItem directoryItem, string extraInformation)
+        {
+            try
+            {
+                var trimmedInformation = extraInformation.Trim();
+                var dateTime = trimmedInformation.Split(new[] { "PM", "AM" }, StringSplitOptions.RemoveEmptyEntries)[0].Trim();
+                var size = trimmedInformation.Split(new[] { "PM", "AM" }, StringSplitOptions.RemoveEmptyEntries)[1].Trim();
+
+                directoryItem.Size = long.Parse(size);
+                directoryItem.TimeStamp = DateTime.Parse(dateTime);
+
+            }
+            catch (Exception)
+            {
+
+            }
+        }
+    }
+}

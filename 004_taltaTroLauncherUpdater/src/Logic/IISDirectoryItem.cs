@@ -1,0 +1,12 @@
+using System;
+
+namespace taltaTro.LauncherUpdater.Logic
+{
+    public class IISDirectoryItem
+    {
+        public string Filename { get; set; }
+        public string Url { get; set; }
+        public long Size { get; set; }
+        public DateTime TimeStamp { get; set; }
+    }
+}

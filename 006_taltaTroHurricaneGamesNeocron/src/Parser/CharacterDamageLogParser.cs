@@ -1,0 +1,180 @@
+using System.IO;
+using taltaTro.Hurricane.Extensions;
+using taltaTro.Hurricane.IO.Parser;
+
+namespace taltaTro.Hurricane.Games.Neocron.Parser
+{
+	/// <summary>
+	/// Follows "&lt;character&gt;_00.log" in the log folder and raises one update per target result
+	/// found in new text.
+	/// </summary>
+	public class CharacterDamageLogParser : ICharacterDamageLogParser
+	{
+		public delegate void CharDamageLogUpdate(CharacterDamageInformation characterDamageInformation);
+
+		private string _characterName;
+		public string CharacterName
+		{
+			get { return _characterName; }
+		}
+
+		private readonly string _logPath;
+		private TailParser _tailParser;
+
+		/// <summary>
+		/// ChangeCharacter builds the tail parser, so IsEnabled is usable right after construction.
+		/// </summary>
+		public CharacterDamageLogParser(string characterName, string logPath)
+		{
+			_characterName = characterName;
+			_logPath = logPath;
+			_characterName = characterName;
+			ChangeCharacter(characterName);
+		}
+
+		/// <summary>
+		/// The old handler is detached first so the previous file's changes stop raising updates
+		/// for the new character.
+		/// </summary>
+		public void ChangeCharacter(string characterName)
+		{
+			var filename = Path.Combine(_logPath, string.Format("{0}_00.log", characterName));
+
+			if (_tailParser != null)
+			{
+				_tailParser.OnChange -= DamageLogParser_OnChange;
+			}
+			_characterName = characterName;
+			_tailParser = new TailParser(filename);
+			_tailParser.OnChange += DamageLogParser_OnChange;
+		}
+
+		private void DamageLogParser_OnChange(byte[] buffer, string text)
+		{
+			ProcessCharDamageLogData(text);
+		}
+
+		public event CharDamageLogUpdate OnCharDamageLogUpdate;
+
+		public bool IsEnabled
+		{
+			get { return _tailParser.IsEnabled; }
+			set { _tailParser.IsEnabled = value; }
+		}
+
+		/// <summary>
+		/// One damage and system object is shared by every line of a chunk, so fields from earlier
+		/// lines carry over into later results.
+		/// </summary>
+		private void ProcessCharDamageLogData(string data)
+		{
+			var characterSystem = new CharacterSystem();
+			var characterDamage = new CharacterDamage
+			{
+				Kind = string.Empty,
+				Armor = new DamageInfo(),
+				Psi = new DamageInfo(),
+				Shield = new DamageInfo(),
+				Skill = new DamageInfo()
+			};
+
+			foreach (var splitData in data.Split('\n'))
+			{
+				var dataSplitter = splitData;
+				// The prefix test ignores case, but Replace only strips the upper-case form, so a
+				// mixed-case prefix stays in the text.
+				if (splitData.Left(17).ToLower() == "Character System:".ToLower())
+				{
+					dataSplitter = splitData.Replace("Character System:".ToUpper(), "");
+
+					// Acceleration and Speed end at a space and the target values at a comma; the
+					// rest read to the end of the line.
+					characterSystem.Acceleration = GetCharacterSystemValue(dataSplitter, "Acceleration", " ");
+					characterSystem.Speed = GetCharacterSystemValue(dataSplitter, "Speed", " ");
+					characterSystem.Jump = GetCharacterSystemValue(dataSplitter, "Jump");
+					characterSystem.PsiPool = GetCharacterSystemValue(dataSplitter, "PsiPool");
+					characterSystem.StaminaPool = GetCharacterSystemValue(dataSplitter, "StaminaPool");
+					characterSystem.StaminaGain = GetCharacterSystemValue(dataSplitter, "StaminaGain");
+					characterSystem.PsiGain = GetCharacterSystemValue(dataSplitter, "PsiGain");
+
+					characterSystem.MinTarget = GetCharacterSystemValue(dataSplitter, "MinTarget", ",");
+					characterSystem.MaxTarget = GetCharacterSystemValue(dataSplitter, "MaxTarget", ",");
+					characterSystem.TargetSpeed = GetCharacterSystemValue(dataSplitter, "TargetSpeed");
+				}
+
+				if (dataSplitter.ToUpper().Contains(" TARGET "))
+				{
+					// Dots become commas before parsing, so this only parses as intended under a
+					// culture whose decimal mark is a comma.
+					characterDamage.Modification = float.Parse(dataSplitter.Extract("Damage: ", " Target").Replace(".", ","));
+					characterDamage.Kind = dataSplitter.Extract("Target ", " HitZone");
+					// Expected shape: "Damage: -7.80 Target healthBarHWB,HealthBar HitZone 0 -
+					// Damage: 3.31" gives -7.80, the kind text and zone 0.
+					characterDamage.Target = int.Parse(dataSplitter.Extract("HitZone ", " -"));
+
+					//"Damage: -7.80 Target healthBarHWB,HealthBar HitZone 0 - Damage: 3.31"
+				}
+				if (dataSplitter.ToUpper().Contains("BY PSI"))
+				{
+					characterDamage.Psi.Damage = float.Parse(dataSplitter.Extract("Damage: ", " (").Replace(".", ","));
+					characterDamage.Psi.Reduction = float.Parse(dataSplitter.Extract("Reduction: ", " -").Replace(".", ","));
+					characterDamage.Psi.Percentage = float.Parse(dataSplitter.Extract("- ", " Percentage").Replace(".", ","));
+				}
+				if (dataSplitter.ToUpper().Contains("BY SHIELD"))
+				{
+					characterDamage.Shield.Damage = float.Parse(dataSplitter.Extract("Damage: ", " (").Replace(".", ","));
+					characterDamage.Shield.Reduction = float.Parse(dataSplitter.Extract("Reduction: ", " -").Replace(".", ","));
+					characterDamage.Shield.Percentage = float.Parse(dataSplitter.Extract("- ", " Percentage").Replace(".", ","));
+				}
+
+				if (dataSplitter.ToUpper().Contains("BY PLAYER ARMOR"))
+				{
+					characterDamage.Armor.Damage = float.Parse(dataSplitter.Extract("Damage: ", " (").Replace(".", ","));
+					characterDamage.Armor.Reduction = float.Parse(dataSplitter.Extract("Reduction: ", " -").Replace(".", ","));
+					characterDamage.Armor.Percentage = float.Parse(dataSplitter.Extract("- ", " Percentage").Replace(".", ","));
+				}
+
+				if (dataSplitter.ToUpper().Contains("BY PLAYER SKILLS"))
+				{
+					characterDamage.Skill.Damage = float.Parse(dataSplitter.Extract("Damage: ", " (").Replace(".", ","));
+					characterDamage.Skill.Reduction = float.Parse(dataSplitter.Extract("Reduction: ", " -").Replace(".", ","));
+					characterDamage.Skill.Percentage = float.Parse(dataSplitter.Extract("- ", " Percentage").Replace(".", ","));
+				}
+
+				// A Modification of exactly 0 counts as Heal, but such results are never raised.
+				characterDamage.ModificationKind = characterDamage.Modification < 0 ? ModificationKind.Damage : ModificationKind.Heal;
+
+				// Each "Results of this target" line raises the state gathered so far; the same
+				// objects are raised again after the loop.
+				if (dataSplitter.ToUpper().Contains("Results of this target".ToUpper()))
+				{
+					if (OnCharDamageLogUpdate != null && characterDamage.Modification != 0)
+						OnCharDamageLogUpdate(new CharacterDamageInformation(_characterName, characterDamage, characterSystem));
+				}
+			}
+			characterDamage.ModificationKind = characterDamage.Modification < 0 ? ModificationKind.Damage : ModificationKind.Heal;
+			if (OnCharDamageLogUpdate != null && characterDamage.Modification != 0)
+				OnCharDamageLogUpdate(new CharacterDamageInformation(_characterName, characterDamage, characterSystem));
+		}
+
+		private static float GetCharacterSystemValue(string splitData, string searchString)
+		{
+			return GetCharacterSystemValue(splitData, searchString, string.Empty);
+		}
+
+		/// <summary>
+		/// The key is matched against the start of the text without case, then extracted by its
+		/// upper-case form.
+		/// </summary>
+		private static float GetCharacterSystemValue(string splitData, string searchString, string terminationString)
+		{
+			if (splitData.Left(searchString.Length).ToUpper() == searchString.ToUpper())
+			{
+				var value = splitData.Extract(searchString.ToUpper(), terminationString);
+				return float.Parse(value.Replace(".", ","));
+			}
+			// A missing key yields 0 rather than an exception.
+			return 0.0f;
+		}
+	}
+}
