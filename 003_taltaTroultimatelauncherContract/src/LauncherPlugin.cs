@@ -129,7 +129,7 @@ namespace taltaTro.ultimate_launcher.Contracts
         {
             // Each plugin instance gets its own GUID folder under "temp" beside the entry
             // assembly, so two plugins never overwrite each other's extracted files.
-            _tempPath = Path.Combine(new Uri(Path.GetDirectoryName(Assembly.GetEntryAssembly().CodeBase)).LocalPath, "temp/" + Guid.NewGuid());
+            _tempPath = Path.Combine(Path.GetDirectoryName(new Uri(Assembly.GetEntryAssembly().CodeBase).LocalPath), "temp/" + Guid.NewGuid());
 
             // If the folder cannot be created, the failure is ignored and later extract or play
             // calls fail instead.

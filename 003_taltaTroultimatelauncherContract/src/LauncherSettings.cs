@@ -65,7 +65,7 @@ namespace taltaTro.ultimate_launcher.Contracts
                 Logger.Debug("Initialize Launcher settings...");
 
                 // Get the current configuration file.
-                string fileName = Path.Combine(new Uri(Path.GetDirectoryName(Assembly.GetEntryAssembly().CodeBase)).LocalPath, "LauncherHost.exe");
+                string fileName = Path.Combine(Path.GetDirectoryName(new Uri(Assembly.GetEntryAssembly().CodeBase).LocalPath), "LauncherHost.exe");
                 
                 // Every key read below must exist; a missing key or a non-numeric UpdateLevel
                 // makes the constructor throw InvalidOperationException.

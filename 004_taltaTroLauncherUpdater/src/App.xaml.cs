@@ -5,7 +5,8 @@ using System.Net;
 using System.Windows;
 using System.Windows.Threading;
 using ICSharpCode.SharpZipLib.Zip;
-using taltaTro.LauncherUpdater.Logic;
+using taltaTro.Hurricane.Extensions;
+using taltaTro.Hurricane.Net.Web;
 
 namespace taltaTro.LauncherUpdater
 {

@@ -94,7 +94,7 @@ namespace taltaTro.Hurricane.Games.Neocron.NCON
 			// The reply goes to the hook's own window, which the game addresses with its answer.
 			var replyData = new NativeMethods.RequestInfoStringType()
 								{
-									HWND = _messagePumpHook.WindowHandle,
+									HWND = new IntPtr(_messagePumpHook.WindowHandle),
 									WORD = (int)information
 								};
 

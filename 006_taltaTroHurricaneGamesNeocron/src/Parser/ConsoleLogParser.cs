@@ -104,9 +104,8 @@ namespace taltaTro.Hurricane.Games.Neocron.Parser
             var hour = time.Extract(string.Empty, ":");
             var minute = time.Extract(hour + ":", ":");
             var second = time.Extract(minute + ":", string.Empty);
-            
-            // The parsed day is passed as the month argument and the month as the day.
-            DateTime timeStamp = new DateTime(Int32.Parse(year), Int32.Parse(day), Int32.Parse(month), Int32.Parse(hour), Int32.Parse(minute), Int32.Parse(second));
+
+            DateTime timeStamp = new DateTime(Int32.Parse(year), Int32.Parse(month), Int32.Parse(day), Int32.Parse(hour), Int32.Parse(minute), Int32.Parse(second));
             return timeStamp;
         }
 

@@ -102,9 +102,9 @@ namespace taltaTro.Hurricane.Games.Neocron.Parser
 
 					if (kind.ToUpper() == "DOT - FUL".ToUpper())
 					{
-						// Value is read from after the colon up to a comma; in the sample lines no
-						// comma follows, so the end marker depends on Extract's behaviour.
-						damageOverTime.Psi.Value = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), ",").Replace('.', ','));
+						// Value is read from after the colon up to " DURATION", which follows it in
+						// the upper-cased line.
+						damageOverTime.Psi.Value = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), " Duration".ToUpper()).Replace('.', ','));
 						// Durations may use exponent form such as "4.59996e+06", which float.Parse
 						// accepts.
 						damageOverTime.Psi.Duration = float.Parse(splitData.ToUpper().Extract("Duration: ".ToUpper(), "").Replace('.', ','));
@@ -112,37 +112,37 @@ namespace taltaTro.Hurricane.Games.Neocron.Parser
 
 					if (kind.ToUpper() == "DOT - XRR".ToUpper())
 					{
-						damageOverTime.XRay.Value = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), ",").Replace('.', ','));
+						damageOverTime.XRay.Value = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), " Duration".ToUpper()).Replace('.', ','));
 						damageOverTime.XRay.Duration = float.Parse(splitData.ToUpper().Extract("Duration: ".ToUpper(), "").Replace('.', ','));
 					}
 
 					if (kind.ToUpper() == "DOT - POR".ToUpper())
 					{
-						damageOverTime.Poison.Value = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), ",").Replace('.', ','));
+						damageOverTime.Poison.Value = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), " Duration".ToUpper()).Replace('.', ','));
 						damageOverTime.Poison.Duration = float.Parse(splitData.ToUpper().Extract("Duration: ".ToUpper(), "").Replace('.', ','));
 					}
 
 					if (kind.ToUpper() == "DOT - FIR".ToUpper())
 					{
-						damageOverTime.Heat.Value = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), ",").Replace('.', ','));
+						damageOverTime.Heat.Value = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), " Duration".ToUpper()).Replace('.', ','));
 						damageOverTime.Heat.Duration = float.Parse(splitData.ToUpper().Extract("Duration: ".ToUpper(), "").Replace('.', ','));
 					}
 
 					if (kind.ToUpper() == "DOT - ENR".ToUpper())
 					{
-						damageOverTime.Energy.Value = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), ",").Replace('.', ','));
+						damageOverTime.Energy.Value = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), " Duration".ToUpper()).Replace('.', ','));
 						damageOverTime.Energy.Duration = float.Parse(splitData.ToUpper().Extract("Duration: ".ToUpper(), "").Replace('.', ','));
 					}
 
 					if (kind.ToUpper() == "DOT - FCR".ToUpper())
 					{
-						damageOverTime.Force.Value = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), ",").Replace('.', ','));
+						damageOverTime.Force.Value = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), " Duration".ToUpper()).Replace('.', ','));
 						damageOverTime.Force.Duration = float.Parse(splitData.ToUpper().Extract("Duration: ".ToUpper(), "").Replace('.', ','));
 					}
 
 					if (kind.ToUpper() == "DOT - PCR".ToUpper())
 					{
-						damageOverTime.Pierce.Value = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), ",").Replace('.', ','));
+						damageOverTime.Pierce.Value = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), " Duration".ToUpper()).Replace('.', ','));
 						damageOverTime.Pierce.Duration = float.Parse(splitData.ToUpper().Extract("Duration: ".ToUpper(), "").Replace('.', ','));
 					}
 					

@@ -1,8 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using taltaTro.Hurricane.Extensions;
 
-namespace taltaTro.LauncherUpdater.Logic
+namespace taltaTro.Hurricane.Net.Web
 {
     public class IIS6Directory : IISDirectory
     {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Net;
 
-namespace taltaTro.LauncherUpdater.Logic
+namespace taltaTro.Hurricane.Net.Web
 {
     public abstract class IISDirectory
     {

@@ -1,6 +1,6 @@
 using System;
 
-namespace taltaTro.LauncherUpdater.Logic
+namespace taltaTro.Hurricane.Net.Web
 {
     public class IISDirectoryItem
     {

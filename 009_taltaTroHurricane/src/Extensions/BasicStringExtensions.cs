@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 
-namespace taltaTro.LauncherUpdater.Logic
+namespace taltaTro.Hurricane.Extensions
 {
     public static class BasicStringExtensions
     {
