@@ -7,6 +7,7 @@ using System.Windows.Threading;
 using ICSharpCode.SharpZipLib.Zip;
 using taltaTro.Hurricane.Extensions;
 using taltaTro.Hurricane.Net.Web;
+using taltaTro.ultimate_launcher.Contracts;
 
 namespace taltaTro.LauncherUpdater
 {
