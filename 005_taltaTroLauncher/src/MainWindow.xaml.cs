@@ -3,11 +3,9 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using log4net;
 using taltaTro.Hurricane.IO;
-using taltaTro.Launcher.ColorManagement;
 using taltaTro.Launcher.NeocronIO;
 using taltaTro.Launcher.Settings;
 using taltaTro.Launcher.ViewModels;
-using taltaTro.Launcher.Extensions;
 
 namespace taltaTro.Launcher
 {

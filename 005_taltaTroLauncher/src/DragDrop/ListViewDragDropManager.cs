@@ -225,7 +225,7 @@ namespace taltaTro.Launcher.DragDrop
                 DataObject dataObject = new DataObject(_dragId, new DragDataContainer { ListViewItem = itemToDrag, SourceDependencyObject = source });
                 // The payload is stored under _dragId, which is what limits accepting drops to
                 // managers sharing the same DragId.
-                DragDrop.DoDragDrop(source, dataObject, DragDropEffects.Move | DragDropEffects.Link);
+                System.Windows.DragDrop.DoDragDrop(source, dataObject, DragDropEffects.Move | DragDropEffects.Link);
             }
             catch (Exception)
             {

@@ -87,6 +87,8 @@ namespace taltaTro.Launcher.NeocronIO
                 CharacterDamageParser.ChangeCharacter(characterName);
                 CharacterDamageParser.OnCharDamageLogUpdate += CharacterDamageParser_OnCharDamageLogUpdate;
                 ExternalDamageParser.OnDamageLogUpdate += ExternalDamageParser_OnDamageLogUpdate;
+                CharacterDamageParser.IsEnabled = true;
+                ExternalDamageParser.IsEnabled = true;
                 Logger.Debug("(Re)Initializing DamageSystem for character '" + characterName + "'... DONE");
             }
             catch (Exception exc)

@@ -5,6 +5,7 @@ using taltaTro.Hurricane.Games.Neocron.Parser;
 using taltaTro.Launcher.PluginManagement;
 using taltaTro.Launcher.Settings;
 using taltaTro.Launcher.WebStream;
+using Stream = taltaTro.Launcher.WebStream.Stream;
 
 namespace taltaTro.Launcher.NeocronIO
 {
