@@ -182,6 +182,7 @@ namespace taltaTro.Launcher.ViewModels
 			// attached last.
 			_tabsView = CollectionViewSource.GetDefaultView(Tabs);
 			_tabsView.CurrentChanged += TabsViewCurrentChanged;
+			HandleTabActivationChange(_tabsView);
         }
 
 	    private static void ImplementExternalPlugins(ObservableCollection<TabViewModel> tabs)
