@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Windows;
 using System.Windows.Threading;
@@ -17,10 +19,12 @@ namespace taltaTro.LauncherUpdater
     public partial class App
     {
         private readonly MainWindow _splashScreen;
-        private string _downloadedUpdateFile;
+        private readonly List<KeyValuePair<int, string>> _downloadedUpdateFiles = new List<KeyValuePair<int, string>>();
         private readonly LauncherSettings _launcherSettings;
         private readonly int _updateLevel;
         private bool _isUpdating;
+        private int _pendingUpdates;
+        private bool _updateFailed;
 
         public App()
         {
@@ -70,7 +74,12 @@ namespace taltaTro.LauncherUpdater
             }
             catch (Exception)
             {
-
+                Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action
+                    (
+                    delegate
+                    {
+                        Current.Shutdown(1);
+                    }));
             }
         }
 
@@ -79,6 +88,7 @@ namespace taltaTro.LauncherUpdater
             try
             {
                 _isUpdating = true;
+                _pendingUpdates++;
 
                 _splashScreen.Show();
 
@@ -89,15 +99,16 @@ namespace taltaTro.LauncherUpdater
 
                 var wc = new WebClient();
                 var remoteUpdateFile = new Uri(directoryItem.Url + "/" + directoryItem.Filename);
-                _downloadedUpdateFile = Path.Combine(_launcherSettings.UpdatePath, directoryItem.Filename);
+                var downloadedUpdateFile = new KeyValuePair<int, string>(_updateLevel, Path.Combine(_launcherSettings.UpdatePath, directoryItem.Filename));
 
                 wc.DownloadProgressChanged += WebClientDownloadProgressChanged;
                 wc.DownloadFileCompleted += WebClientDownloadFileCompleted;
-                wc.DownloadFileAsync(remoteUpdateFile, _downloadedUpdateFile);
+                wc.DownloadFileAsync(remoteUpdateFile, downloadedUpdateFile.Value, downloadedUpdateFile);
             }
             catch (Exception)
             {
-
+                _updateFailed = true;
+                _isUpdating = --_pendingUpdates > 0;
             }
         }
 
@@ -105,17 +116,33 @@ namespace taltaTro.LauncherUpdater
         {
             try
             {
+                // Counted on the dispatcher, which runs only after the constructor has started every download
+                var isLastDownload = false;
+                _splashScreen.Dispatcher.Invoke(DispatcherPriority.Send, new Action(() =>
+                    {
+                        if (e.Error != null || e.Cancelled) _updateFailed = true;
+                        else _downloadedUpdateFiles.Add((KeyValuePair<int, string>)e.UserState);
+                        isLastDownload = --_pendingUpdates == 0;
+                    }));
+                if (!isLastDownload) return;
+
                 _splashScreen.Dispatcher.Invoke(DispatcherPriority.Send, new Action(() => _splashScreen.Hide()));
 
-                UnZip(_downloadedUpdateFile, ".");
-
-                if (File.Exists(_downloadedUpdateFile))
+                if (!_updateFailed)
                 {
-                    File.Delete(_downloadedUpdateFile);
-                }
+                    foreach (var downloadedUpdateFile in _downloadedUpdateFiles.OrderBy(update => update.Key))
+                    {
+                        UnZip(downloadedUpdateFile.Value, ".");
 
-                _launcherSettings.UpdateLevel = _updateLevel;
-                _launcherSettings.Save();
+                        if (File.Exists(downloadedUpdateFile.Value))
+                        {
+                            File.Delete(downloadedUpdateFile.Value);
+                        }
+                    }
+
+                    _launcherSettings.UpdateLevel = _downloadedUpdateFiles.Max(update => update.Key);
+                    _launcherSettings.Save();
+                }
 
                 _isUpdating = false;
 
@@ -155,10 +182,14 @@ namespace taltaTro.LauncherUpdater
                         var entry = inStream.GetNextEntry();
                         if (entry == null) break;
 
-                        using (var fileOut = new FileStream(GetEntryPath(destinationFolder, entry.Name), FileMode.Create, FileAccess.Write))
+                        var entryPath = GetEntryPath(destinationFolder, entry.Name);
+                        Directory.CreateDirectory(Path.GetDirectoryName(entryPath));
+                        if (entry.IsDirectory) continue;
+
+                        using (var fileOut = new FileStream(entryPath, FileMode.Create, FileAccess.Write))
                         {
                             int size;
-                            var data = new byte[entry.Size];
+                            var data = new byte[4096];
                             do
                             {
                                 size = inStream.Read(data, 0, data.Length);
