@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using taltaTro.Hurricane.Extensions;
 using taltaTro.Hurricane.Games.Neocron.NCON;
 using taltaTro.Hurricane.Games.Neocron.Parser;
 using taltaTro.Hurricane.InterOp.Reflection;
@@ -116,8 +117,10 @@ namespace taltaTro.Tests
                 Assert.Equal(new[] { "ux!_Radar.1_0.plugin", "Notes.2_1.plugin" }, items.Select(item => item.Filename));
                 Assert.All(items, item => Assert.Equal(url, item.Url));
                 Assert.Equal(12345, items[0].Size);
-                Assert.Equal(new DateTime(2013, 5, 13, 2, 31, 0), items[0].TimeStamp);
+                Assert.Equal(new DateTime(2013, 5, 13, 14, 31, 0), items[0].TimeStamp);
+                Assert.Equal(new DateTime(2013, 5, 14, 10, 2, 0), items[1].TimeStamp);
                 Assert.Equal(678, items[1].Size);
+                Assert.Equal(string.Empty, " 5/14/2013 10:02 AM 678 <A HREF=".Extract("<br>", "<A HREF="));
             }
             finally
             {

@@ -99,7 +99,7 @@ namespace taltaTro.Hurricane.Extensions
                 endDataIndex = dataLength;
             }
 
-            if (beginDataIndex + beginTagLength < 0 || dataLength < endDataIndex - (beginDataIndex + beginTagLength) || endDataIndex - (beginDataIndex + beginTagLength) < 1)
+            if (beginDataIndex < 0 || dataLength < endDataIndex - (beginDataIndex + beginTagLength) || endDataIndex - (beginDataIndex + beginTagLength) < 1)
             {
                 return string.Empty;
             }

@@ -23,7 +23,8 @@ namespace taltaTro.Hurricane.Net.Web
                 var filename = Path.GetFileName(itemHref);
                 if (string.IsNullOrEmpty(filename)) continue;
 
-                var infoline = item.Extract("<br>", "<A HREF=");
+                var infoline = item.Substring(0, item.IndexOf("<A HREF=", StringComparison.Ordinal));
+                infoline = infoline.Substring(infoline.LastIndexOf('>') + 1);
                 var iisDirectoryItem = new IISDirectoryItem { Filename = filename, Url = url };
                 AddExtraInformations(iisDirectoryItem, infoline);
 
@@ -36,7 +37,7 @@ namespace taltaTro.Hurricane.Net.Web
             try
             {
                 var trimmedInformation = extraInformation.Trim();
-                var dateTime = trimmedInformation.Split(new[] { "PM", "AM" }, StringSplitOptions.RemoveEmptyEntries)[0].Trim();
+                var dateTime = trimmedInformation.Substring(0, trimmedInformation.IndexOf("M", StringComparison.Ordinal) + 1);
                 var size = trimmedInformation.Split(new[] { "PM", "AM" }, StringSplitOptions.RemoveEmptyEntries)[1].Trim();
 
                 directoryItem.Size = long.Parse(size);

@@ -26,6 +26,7 @@ namespace taltaTro.Hurricane.Net.Web
         private void Initialize(string url)
         {
             var directoryStream = _webClient.DownloadData(url);
+            _webClient.Dispose();
             var stringStream = System.Text.Encoding.Default.GetString(directoryStream);
             var directoryItems = new List<IISDirectoryItem>();
             ParseStream(url, stringStream, directoryItems);
