@@ -337,7 +337,7 @@ namespace taltaTro.Launcher.DragDrop
             }
 
             // Check if the item should be ignored...
-            if (IsIgnoredDropContent(currentHoveredItem))
+            if (IsIgnoredDropContent(itemToDrag))
             {
                 return;
             }
@@ -345,7 +345,7 @@ namespace taltaTro.Launcher.DragDrop
             // The container is a struct, so this flag is set on a local copy; only what is written
             // back through SetData travels with the data object.
             dragDataContainer.AlreadyHandled = true;
-            e.Data.SetData(dragDataContainer);
+            e.Data.SetData(_dragId, dragDataContainer);
 
             // Notify if the item will be dropped to another position
             if (BeforeMoveIsFinished != null)
@@ -463,6 +463,7 @@ namespace taltaTro.Launcher.DragDrop
             // _adornerLayer is kept; clearing _dragAdorner is enough to make UpdateAdornerPosition
             // stop.
             _adornerLayer.Remove(_dragAdorner);
+            _adornerLayer.Visibility = Visibility.Visible;
             _dragAdorner = null;
         }
 
@@ -573,6 +574,10 @@ namespace taltaTro.Launcher.DragDrop
             // Set the opacity to the hovered item...
             ResetItemOpacity();
             ListViewItem itemBelowMouse = GetCurrentHoveredItem(_listView, _listView);
+            if (itemBelowMouse == null)
+            {
+                return;
+            }
             itemBelowMouse.Opacity = 0.75;
 
             ListView hoveredListView = itemBelowMouse.TryFindTheControl<ListView>();

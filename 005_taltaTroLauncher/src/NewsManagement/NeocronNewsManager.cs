@@ -34,6 +34,7 @@ namespace taltaTro.Launcher.NewsManagement
                 WebClient client = new WebClient();
                 // The download is synchronous and blocks the caller until it completes or fails.
                 Byte[] buffer = client.DownloadData(SettingsManager.LauncherSettings.LauncherNewsUrl);
+                client.Dispose();
 
                 LauncherNewsParser newsParser = new LauncherNewsParser();
                 News = newsParser.Parse(buffer);

@@ -163,7 +163,7 @@ namespace taltaTro.Launcher.PluginManagement
             var launchersToUnload = new List<LauncherPlugin>();
             foreach (var loadedType in _externalTypeLoader.LoadedTypeInstances)
             {
-                if (loadedType.GetType().Name == externalTypeLoader.LoadedTypeInstances.FirstOrDefault().GetType().Name)
+                if (loadedType.GetType().Name == externalTypeLoader.LoadedTypeInstances.Select(instance => instance.GetType().Name).FirstOrDefault())
                 {
                     launchersToUnload.Add(loadedType);
                 }

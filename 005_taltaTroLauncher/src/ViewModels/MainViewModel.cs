@@ -159,7 +159,7 @@ namespace taltaTro.Launcher.ViewModels
 			tabViewModel.IsActive = true;
 			ActivatedPluginName = tabViewModel.Title;
 			ActivatedPlugin = tabViewModel;
-			View = tabViewModel.Plugin.View;
+			View = tabViewModel.Plugin == null ? null : tabViewModel.Plugin.View;
 	    }
 
         private static void ResetActivation(ListCollectionView listCollectionView)
@@ -242,9 +242,10 @@ namespace taltaTro.Launcher.ViewModels
             {
                 // A tab is matched by MetaData.Name, not by its MenuCaption title. Two plugins
                 // with the same name therefore get only one tab.
-                if (!IsTabViewModelAlreadyLoaded(launcherPlugin.MetaData.Name) && !launcherPlugin.MetaData.IsBackgroundWorkerOnly)
+                // A plugin without metadata gets its placeholder tab again, as at start.
+                if (launcherPlugin.MetaData == null || !IsTabViewModelAlreadyLoaded(launcherPlugin.MetaData.Name))
                 {
-                    Tabs.Add(CreateTab(launcherPlugin.MetaData.MenuCaption, launcherPlugin));
+                    AddPluginName(Tabs, launcherPlugin);
                 }
             }
         }
@@ -266,7 +267,8 @@ namespace taltaTro.Launcher.ViewModels
         }
 
         /// <summary>
-        /// Built-in tabs are kept even though their names are not in the loader. Tabs are collected
+        /// Built-in tabs are kept even though their names are not in the loader; placeholder tabs
+        /// without a Plugin are removed, and AddTabs adds them again. Tabs are collected
         /// first and removed afterwards so Tabs is not changed during enumeration.
         /// </summary>
         private void RemoveUnloadedTabs()
@@ -274,7 +276,7 @@ namespace taltaTro.Launcher.ViewModels
             var tabsToDelete = new List<TabViewModel>();
             foreach (TabViewModel tabViewModel in Tabs)
             {
-                if (!PluginManager.IsPluginAlreadyLoaded(tabViewModel.Plugin.MetaData.Name) && !IsStandardPlugin(tabViewModel))
+                if (tabViewModel.Plugin == null || (!PluginManager.IsPluginAlreadyLoaded(tabViewModel.Plugin.MetaData.Name) && !IsStandardPlugin(tabViewModel)))
                 {
                     tabsToDelete.Add(tabViewModel);
                 }

@@ -35,8 +35,6 @@ namespace taltaTro.Launcher.ViewModels
         private readonly ICollectionView _availablePluginView;
         private readonly ICollectionView _installedPluginView;
 
-        private string _lastLoadedPlugin;
-
         #endregion Fields
 
         #region Properties
@@ -129,15 +127,18 @@ namespace taltaTro.Launcher.ViewModels
             var client = new WebClient();
             client.DownloadProgressChanged += WebClientDownloadProgressChanged;
             client.DownloadFileCompleted += WebClientDownloadFileCompleted;
-            _lastLoadedPlugin = Path.Combine(PluginManager.PluginPath, it.Filename);
-            client.DownloadFileAsync(new Uri(it.Url + it.Filename), Path.Combine(PluginManager.PluginPath, it.Filename));
+            var pluginFile = Path.Combine(PluginManager.PluginPath, it.Filename);
+            client.DownloadFileAsync(new Uri(it.Url + it.Filename), pluginFile, pluginFile);
 
         }
 
         private void WebClientDownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
             InstallationProgress = 0;
-            PluginManager.LoadPlugin(_lastLoadedPlugin);
+            if (e.Error != null || e.Cancelled)
+                Logger.Error("Download plugin '" + e.UserState + "'... FAILED", e.Error);
+            else
+                PluginManager.LoadPlugin((string)e.UserState);
             IsReady = true;
             WindowManager.MainViewModel.Update();
         }
