@@ -64,6 +64,20 @@ namespace taltaTro.Tests
         }
 
         [Fact]
+        public void ChannelLineWithEqualDayAndMonthAndEqualHourAndMinuteIsParsed()
+        {
+            _parser.IsEnabled = true;
+            Append("05-05-2013 12:12:14 > zone > 21-12-99 > SYSTEM : perk ReworksCost");
+
+            Assert.True(TestSupport.WaitFor(_items, 1));
+            var item = Assert.Single(_items);
+            Assert.Equal(new DateTime(2013, 5, 5, 12, 12, 14), item.TimeStamp);
+            Assert.Equal("zone", item.Channel);
+            Assert.Equal("21-12-99 > SYSTEM", item.Writer);
+            Assert.Equal("perk ReworksCost", item.Text);
+        }
+
+        [Fact]
         public void DisabledParserRaisesNothing()
         {
             Append("13-05-2013 12:31:14 > /never enabled");
@@ -91,7 +105,7 @@ namespace taltaTro.Tests
         [Fact]
         public void DamageLogGivesValuesPerChannel()
         {
-            TestSupport.UseCommaCulture();
+            TestSupport.UseEnglishCulture();
             var folder = TestSupport.NewTempFolder();
             var parser = new DamageLogParser(folder);
             var updates = new List<ExternalDamageInformation>();
@@ -103,6 +117,8 @@ namespace taltaTro.Tests
             Assert.True(TestSupport.WaitFor(updates, lines.Length));
             parser.IsEnabled = false;
             var last = updates[lines.Length - 1];
+            Assert.Equal(3, last.WeaponId);
+            Assert.Equal(12, last.EnergyValue, 4);
             Assert.Equal("Ambience", last.DamageCause);
             Assert.Equal("Regular", last.DamageType);
             Assert.Equal("INS - FUL", last.DamageKind);
@@ -132,7 +148,7 @@ namespace taltaTro.Tests
         [Fact]
         public void TargetResultIsRaisedAndChangeCharacterFollowsTheOtherFile()
         {
-            TestSupport.UseCommaCulture();
+            TestSupport.UseEnglishCulture();
             var folder = TestSupport.NewTempFolder();
             var parser = new CharacterDamageLogParser("Alpha", folder);
             var updates = new List<CharacterDamageInformation>();
@@ -184,7 +200,7 @@ namespace taltaTro.Tests
             Assert.Equal(new DateTime(2010, 12, 24, 18, 30, 0), items[0].TimeStamp);
             Assert.Equal("Event", items[1].Title);
             Assert.Equal("Come along", items[1].Content);
-            Assert.Equal(new DateTime(2013, 5, 13, 6, 30, 0), items[1].TimeStamp);
+            Assert.Equal(new DateTime(2013, 5, 5, 18, 30, 0), items[1].TimeStamp);
             Assert.All(items, item => Assert.Equal(42, item.PatchLevel));
         }
 

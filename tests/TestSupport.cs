@@ -13,11 +13,12 @@ namespace taltaTro.Tests
     internal static class TestSupport
     {
         /// <summary>
-        /// The damage parsers read a comma as the decimal mark; TailParser raises on pool threads.
+        /// The damage logs use a dot as the decimal mark, which en-US reads as a thousands
+        /// separator; TailParser raises on pool threads.
         /// </summary>
-        public static void UseCommaCulture()
+        public static void UseEnglishCulture()
         {
-            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("en-US");
         }
 
         public static string NewTempFolder()

@@ -101,9 +101,17 @@ namespace taltaTro.Hurricane.Games.Neocron.NCON
 			var ndata = new NativeMethods.REQUESTINFORMATIONDATASTRUCT();
 			ndata.dwData = NCON_REQUESTINFOSTRING;
 			ndata.cbData = Marshal.SizeOf(replyData);
-			ndata.lpData = NativeMethods.GetPointer(replyData);
-
-			SendRequest(ref ndata);
+			// The copy in unmanaged memory stays in place until the synchronous send returns.
+			ndata.lpData = Marshal.AllocHGlobal(ndata.cbData);
+			try
+			{
+				Marshal.StructureToPtr(replyData, ndata.lpData, false);
+				SendRequest(ref ndata);
+			}
+			finally
+			{
+				Marshal.FreeHGlobal(ndata.lpData);
+			}
 		}
 
 		private static void SendMessage(ref NativeMethods.TEXTDATASTRUCT copyDataStruct)
@@ -155,9 +163,9 @@ namespace taltaTro.Hurricane.Games.Neocron.NCON
 					case 7: //Information.CLANSHORTNAME:
 						_characterInformation.ClanShortName = answer.Str;
 						break;
-					// Answer type 8 fills ClanRank; type 9 has no case and is dropped.
-					case 8:
-						_characterInformation.ClanRank = answer.Str;
+					// Type 9 has no case and is dropped.
+					case 8: //Information.CLANLEVEL:
+						_characterInformation.ClanLevel = answer.Str;
 						break;
 
 				}

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using taltaTro.Hurricane.Extensions;
 using taltaTro.Hurricane.IO.Parser;
@@ -104,9 +105,8 @@ namespace taltaTro.Hurricane.Games.Neocron.Parser
 
 				if (dataSplitter.ToUpper().Contains(" TARGET "))
 				{
-					// Dots become commas before parsing, so this only parses as intended under a
-					// culture whose decimal mark is a comma.
-					characterDamage.Modification = float.Parse(dataSplitter.Extract("Damage: ", " Target").Replace(".", ","));
+					// The log uses a dot as the decimal mark whatever the culture.
+					characterDamage.Modification = float.Parse(dataSplitter.Extract("Damage: ", " Target"), CultureInfo.InvariantCulture);
 					characterDamage.Kind = dataSplitter.Extract("Target ", " HitZone");
 					// Expected shape: "Damage: -7.80 Target healthBarHWB,HealthBar HitZone 0 -
 					// Damage: 3.31" gives -7.80, the kind text and zone 0.
@@ -116,29 +116,29 @@ namespace taltaTro.Hurricane.Games.Neocron.Parser
 				}
 				if (dataSplitter.ToUpper().Contains("BY PSI"))
 				{
-					characterDamage.Psi.Damage = float.Parse(dataSplitter.Extract("Damage: ", " (").Replace(".", ","));
-					characterDamage.Psi.Reduction = float.Parse(dataSplitter.Extract("Reduction: ", " -").Replace(".", ","));
-					characterDamage.Psi.Percentage = float.Parse(dataSplitter.Extract("- ", " Percentage").Replace(".", ","));
+					characterDamage.Psi.Damage = float.Parse(dataSplitter.Extract("Damage: ", " ("), CultureInfo.InvariantCulture);
+					characterDamage.Psi.Reduction = float.Parse(dataSplitter.Extract("Reduction: ", " -"), CultureInfo.InvariantCulture);
+					characterDamage.Psi.Percentage = float.Parse(dataSplitter.Extract("- ", " Percentage"), CultureInfo.InvariantCulture);
 				}
 				if (dataSplitter.ToUpper().Contains("BY SHIELD"))
 				{
-					characterDamage.Shield.Damage = float.Parse(dataSplitter.Extract("Damage: ", " (").Replace(".", ","));
-					characterDamage.Shield.Reduction = float.Parse(dataSplitter.Extract("Reduction: ", " -").Replace(".", ","));
-					characterDamage.Shield.Percentage = float.Parse(dataSplitter.Extract("- ", " Percentage").Replace(".", ","));
+					characterDamage.Shield.Damage = float.Parse(dataSplitter.Extract("Damage: ", " ("), CultureInfo.InvariantCulture);
+					characterDamage.Shield.Reduction = float.Parse(dataSplitter.Extract("Reduction: ", " -"), CultureInfo.InvariantCulture);
+					characterDamage.Shield.Percentage = float.Parse(dataSplitter.Extract("- ", " Percentage"), CultureInfo.InvariantCulture);
 				}
 
 				if (dataSplitter.ToUpper().Contains("BY PLAYER ARMOR"))
 				{
-					characterDamage.Armor.Damage = float.Parse(dataSplitter.Extract("Damage: ", " (").Replace(".", ","));
-					characterDamage.Armor.Reduction = float.Parse(dataSplitter.Extract("Reduction: ", " -").Replace(".", ","));
-					characterDamage.Armor.Percentage = float.Parse(dataSplitter.Extract("- ", " Percentage").Replace(".", ","));
+					characterDamage.Armor.Damage = float.Parse(dataSplitter.Extract("Damage: ", " ("), CultureInfo.InvariantCulture);
+					characterDamage.Armor.Reduction = float.Parse(dataSplitter.Extract("Reduction: ", " -"), CultureInfo.InvariantCulture);
+					characterDamage.Armor.Percentage = float.Parse(dataSplitter.Extract("- ", " Percentage"), CultureInfo.InvariantCulture);
 				}
 
 				if (dataSplitter.ToUpper().Contains("BY PLAYER SKILLS"))
 				{
-					characterDamage.Skill.Damage = float.Parse(dataSplitter.Extract("Damage: ", " (").Replace(".", ","));
-					characterDamage.Skill.Reduction = float.Parse(dataSplitter.Extract("Reduction: ", " -").Replace(".", ","));
-					characterDamage.Skill.Percentage = float.Parse(dataSplitter.Extract("- ", " Percentage").Replace(".", ","));
+					characterDamage.Skill.Damage = float.Parse(dataSplitter.Extract("Damage: ", " ("), CultureInfo.InvariantCulture);
+					characterDamage.Skill.Reduction = float.Parse(dataSplitter.Extract("Reduction: ", " -"), CultureInfo.InvariantCulture);
+					characterDamage.Skill.Percentage = float.Parse(dataSplitter.Extract("- ", " Percentage"), CultureInfo.InvariantCulture);
 				}
 
 				// A Modification of exactly 0 counts as Heal, but such results are never raised.
@@ -171,7 +171,7 @@ namespace taltaTro.Hurricane.Games.Neocron.Parser
 			if (splitData.Left(searchString.Length).ToUpper() == searchString.ToUpper())
 			{
 				var value = splitData.Extract(searchString.ToUpper(), terminationString);
-				return float.Parse(value.Replace(".", ","));
+				return float.Parse(value, CultureInfo.InvariantCulture);
 			}
 			// A missing key yields 0 rather than an exception.
 			return 0.0f;

@@ -64,7 +64,7 @@ namespace taltaTro.Hurricane.Games.Neocron.Parser
                     // The end marker is the first "> " after the timestamp, so only the first
                     // channel segment is taken and later segments stay in front of the writer.
                     channel = text.Extract(timeStamp + " >", "> ").Trim();
-                    writer = text.Extract(timeStamp + " > " + channel + "> ", " : ").Trim();
+                    writer = text.Extract(timeStamp + " > " + channel + " > ", " : ").Trim();
                 }
                 else
                 {
@@ -96,14 +96,14 @@ namespace taltaTro.Hurricane.Games.Neocron.Parser
         private static DateTime ConvertToDateTime(String neocronTimeStamp)
         {
             var day = neocronTimeStamp.Extract(string.Empty, "-");
-            // Each part is located by searching for the previous value plus its separator, so
-            // equal values such as day and month both being "02" find the first occurrence.
+            // Each part is located by searching for the previous value plus its separator from
+            // where that value starts, so equal values such as day and month both being "02" work.
             var month = neocronTimeStamp.Extract(day + "-", "-");
-            var year = neocronTimeStamp.Extract(month + "-", " ");
+            var year = neocronTimeStamp.Extract(month + "-", " ", day.Length + 1);
             var time = neocronTimeStamp.Extract(" ", string.Empty);
             var hour = time.Extract(string.Empty, ":");
             var minute = time.Extract(hour + ":", ":");
-            var second = time.Extract(minute + ":", string.Empty);
+            var second = time.Extract(minute + ":", string.Empty, hour.Length + 1);
 
             DateTime timeStamp = new DateTime(Int32.Parse(year), Int32.Parse(month), Int32.Parse(day), Int32.Parse(hour), Int32.Parse(minute), Int32.Parse(second));
             return timeStamp;

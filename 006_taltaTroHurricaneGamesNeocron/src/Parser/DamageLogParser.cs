@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
 using taltaTro.Hurricane.Extensions;
@@ -48,17 +49,16 @@ namespace taltaTro.Hurricane.Games.Neocron.Parser
 			{
 				#region damage information
 
-				// "DAMAGEINFO" lines are taken, but lines starting "DAMAGEINFO - LOG" are skipped.
-				if (splitData.Left(10).ToUpper() == "DAMAGEINFO".ToUpper() && splitData.Left(16).ToUpper() != "DAMAGEINFO - LOG".ToUpper())
+				// "DAMAGEINFO" lines, such as the "DAMAGEINFO - LOG" line below, are taken.
+				if (splitData.Left(10).ToUpper() == "DAMAGEINFO".ToUpper())
 				{
 					attacker = splitData.Extract("(", ")");
 					// Fields are found in the upper-cased line, so the keys are upper-cased too.
 					weaponId = int.Parse(splitData.ToUpper().Extract("WeaponID ".ToUpper(), ","));
-					// These values are parsed without the dot-to-comma swap used elsewhere, so
-					// they follow the current culture as written.
-					damageFactor = float.Parse(splitData.ToUpper().Extract("DmgFac ".ToUpper(), ","));
-					energyValue = float.Parse(splitData.ToUpper().Extract("Energy ".ToUpper(), ","));
-					effectValue = float.Parse(splitData.ToUpper().Extract("Effect ".ToUpper(), ","));
+					// Like all values of the log, these use a dot as the decimal mark.
+					damageFactor = float.Parse(splitData.ToUpper().Extract("DmgFac ".ToUpper(), ","), CultureInfo.InvariantCulture);
+					energyValue = float.Parse(splitData.ToUpper().Extract("Energy ".ToUpper(), ","), CultureInfo.InvariantCulture);
+					effectValue = float.Parse(splitData.ToUpper().Extract("Effect ".ToUpper(), ","), CultureInfo.InvariantCulture);
 
 					//"DAMAGEINFO - LOG: Attacker: neo_castle(ID: 62, Kind: 1), Target: d_19_740-enviro-corp(ID: 295, Kind: 1), WeaponId 3,80140391, BulletId: 1, DmgFac 1, Energy 12, Effect 100, ReactTime 0.20000000";
 				}
@@ -104,46 +104,46 @@ namespace taltaTro.Hurricane.Games.Neocron.Parser
 					{
 						// Value is read from after the colon up to " DURATION", which follows it in
 						// the upper-cased line.
-						damageOverTime.Psi.Value = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), " Duration".ToUpper()).Replace('.', ','));
+						damageOverTime.Psi.Value = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), " Duration".ToUpper()), CultureInfo.InvariantCulture);
 						// Durations may use exponent form such as "4.59996e+06", which float.Parse
 						// accepts.
-						damageOverTime.Psi.Duration = float.Parse(splitData.ToUpper().Extract("Duration: ".ToUpper(), "").Replace('.', ','));
+						damageOverTime.Psi.Duration = float.Parse(splitData.ToUpper().Extract("Duration: ".ToUpper(), ""), CultureInfo.InvariantCulture);
 					}
 
 					if (kind.ToUpper() == "DOT - XRR".ToUpper())
 					{
-						damageOverTime.XRay.Value = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), " Duration".ToUpper()).Replace('.', ','));
-						damageOverTime.XRay.Duration = float.Parse(splitData.ToUpper().Extract("Duration: ".ToUpper(), "").Replace('.', ','));
+						damageOverTime.XRay.Value = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), " Duration".ToUpper()), CultureInfo.InvariantCulture);
+						damageOverTime.XRay.Duration = float.Parse(splitData.ToUpper().Extract("Duration: ".ToUpper(), ""), CultureInfo.InvariantCulture);
 					}
 
 					if (kind.ToUpper() == "DOT - POR".ToUpper())
 					{
-						damageOverTime.Poison.Value = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), " Duration".ToUpper()).Replace('.', ','));
-						damageOverTime.Poison.Duration = float.Parse(splitData.ToUpper().Extract("Duration: ".ToUpper(), "").Replace('.', ','));
+						damageOverTime.Poison.Value = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), " Duration".ToUpper()), CultureInfo.InvariantCulture);
+						damageOverTime.Poison.Duration = float.Parse(splitData.ToUpper().Extract("Duration: ".ToUpper(), ""), CultureInfo.InvariantCulture);
 					}
 
 					if (kind.ToUpper() == "DOT - FIR".ToUpper())
 					{
-						damageOverTime.Heat.Value = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), " Duration".ToUpper()).Replace('.', ','));
-						damageOverTime.Heat.Duration = float.Parse(splitData.ToUpper().Extract("Duration: ".ToUpper(), "").Replace('.', ','));
+						damageOverTime.Heat.Value = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), " Duration".ToUpper()), CultureInfo.InvariantCulture);
+						damageOverTime.Heat.Duration = float.Parse(splitData.ToUpper().Extract("Duration: ".ToUpper(), ""), CultureInfo.InvariantCulture);
 					}
 
 					if (kind.ToUpper() == "DOT - ENR".ToUpper())
 					{
-						damageOverTime.Energy.Value = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), " Duration".ToUpper()).Replace('.', ','));
-						damageOverTime.Energy.Duration = float.Parse(splitData.ToUpper().Extract("Duration: ".ToUpper(), "").Replace('.', ','));
+						damageOverTime.Energy.Value = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), " Duration".ToUpper()), CultureInfo.InvariantCulture);
+						damageOverTime.Energy.Duration = float.Parse(splitData.ToUpper().Extract("Duration: ".ToUpper(), ""), CultureInfo.InvariantCulture);
 					}
 
 					if (kind.ToUpper() == "DOT - FCR".ToUpper())
 					{
-						damageOverTime.Force.Value = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), " Duration".ToUpper()).Replace('.', ','));
-						damageOverTime.Force.Duration = float.Parse(splitData.ToUpper().Extract("Duration: ".ToUpper(), "").Replace('.', ','));
+						damageOverTime.Force.Value = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), " Duration".ToUpper()), CultureInfo.InvariantCulture);
+						damageOverTime.Force.Duration = float.Parse(splitData.ToUpper().Extract("Duration: ".ToUpper(), ""), CultureInfo.InvariantCulture);
 					}
 
 					if (kind.ToUpper() == "DOT - PCR".ToUpper())
 					{
-						damageOverTime.Pierce.Value = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), " Duration".ToUpper()).Replace('.', ','));
-						damageOverTime.Pierce.Duration = float.Parse(splitData.ToUpper().Extract("Duration: ".ToUpper(), "").Replace('.', ','));
+						damageOverTime.Pierce.Value = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), " Duration".ToUpper()), CultureInfo.InvariantCulture);
+						damageOverTime.Pierce.Duration = float.Parse(splitData.ToUpper().Extract("Duration: ".ToUpper(), ""), CultureInfo.InvariantCulture);
 					}
 					
 					#endregion
@@ -154,37 +154,37 @@ namespace taltaTro.Hurricane.Games.Neocron.Parser
 					{
 						// Instant values run to the end of the line, so trailing spaces as in
 						// "14.7200003 " reach float.Parse.
-						instantDamage.Psi = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), "").Replace('.', ','));
+						instantDamage.Psi = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), ""), CultureInfo.InvariantCulture);
 					}
 
 					if (kind.ToUpper() == "INS - XRR".ToUpper())
 					{
-						instantDamage.XRay = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), "").Replace('.', ','));
+						instantDamage.XRay = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), ""), CultureInfo.InvariantCulture);
 					}
 
 					if (kind.ToUpper() == "INS - POR".ToUpper())
 					{
-						instantDamage.Poison = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), "").Replace('.', ','));
+						instantDamage.Poison = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), ""), CultureInfo.InvariantCulture);
 					}
 
 					if (kind.ToUpper() == "INS - FIR".ToUpper())
 					{
-						instantDamage.Heat = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), "").Replace('.', ','));
+						instantDamage.Heat = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), ""), CultureInfo.InvariantCulture);
 					}
 
 					if (kind.ToUpper() == "INS - ENR".ToUpper())
 					{
-						instantDamage.Energy = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), "").Replace('.', ','));
+						instantDamage.Energy = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), ""), CultureInfo.InvariantCulture);
 					}
 
 					if (kind.ToUpper() == "INS - FCR".ToUpper())
 					{
-						instantDamage.Force = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), "").Replace('.', ','));
+						instantDamage.Force = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), ""), CultureInfo.InvariantCulture);
 					}
 
 					if (kind.ToUpper() == "INS - PCR".ToUpper())
 					{
-						instantDamage.Pierce = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), "").Replace('.', ','));
+						instantDamage.Pierce = float.Parse(splitData.ToUpper().Extract(":".ToUpper(), ""), CultureInfo.InvariantCulture);
 					}
 
 					#endregion
