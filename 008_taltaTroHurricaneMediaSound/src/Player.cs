@@ -65,8 +65,9 @@ namespace taltaTro.Hurricane.Media.Sound
 		{
 			try
 			{
-				// A new element is built on every call, so events on the previous element still
-				// reach this player's handlers and it is never stopped here.
+				// A new element is built on every call; the previous one is closed first, so it
+				// neither plays on nor raises buffering events.
+				InvokeDispatcherAction(_mediaElement, delegate { _mediaElement.Close(); });
 				InitializeMediaElement();
 				// Source and Play run as separate calls on the element's own dispatcher, so the
 				// source is assigned before playback starts on that thread.
