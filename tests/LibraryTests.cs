@@ -99,6 +99,24 @@ namespace taltaTro.Tests
             Assert.Equal(2, found.Count);
             Assert.Equal(4, loader.LoadedTypeInstances.Count);
         }
+
+        [Fact]
+        public void IndirectSubclassLoadsAndAnAbstractOneIsSkipped()
+        {
+            var loader = new ExternalTypeLoader<TailParser>(typeof(IndirectTestParser).Assembly.Location, new object[] { "console.log" });
+
+            Assert.Equal(new[] { "IndirectTestParser" }, loader.LoadedTypeInstances.Select(instance => instance.GetType().Name));
+        }
+    }
+
+    public abstract class AbstractTestParser : TailParser
+    {
+        protected AbstractTestParser(string fileName) : base(fileName) { }
+    }
+
+    public class IndirectTestParser : ConsoleLogParser
+    {
+        public IndirectTestParser(string fileName) : base(fileName) { }
     }
 
     public class IIS6DirectoryTests

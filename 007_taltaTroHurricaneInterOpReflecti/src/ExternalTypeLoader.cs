@@ -62,15 +62,17 @@ namespace taltaTro.Hurricane.InterOp.Reflection {
                 // yields a separate assembly with distinct types.
                 Assembly assembly = Assembly.Load(File.ReadAllBytes(assemblyFile)); // we use Load function instead of LoadFrom because this prevents locking of dll files
 
-                // If one instance fails to construct, the loop stops and the rest of that
-                // assembly's types are skipped; the instances created so far are still returned.
                 foreach (Type openedType in assembly.GetTypes()) {
-                    // Only the direct base type is compared, so a class deriving from T through an
-                    // intermediate class is skipped unless it also implements T as an interface.
-                    // Every matching type must have a constructor that accepts _ctor.
-                    if (openedType == typeof(T) || openedType.BaseType == typeof(T) || openedType.GetInterface(typeof(T).ToString()) != null) {
-                        var instance = Activator.CreateInstance(openedType, _ctor);
-                        typeInstances.Add((T)instance);
+                    // A class deriving from T, also through an intermediate class, or implementing T
+                    // matches. A matching type that cannot be built with _ctor, such as an abstract
+                    // class, is skipped and the rest of the assembly's types are still tried.
+                    if (openedType == typeof(T) || openedType.IsSubclassOf(typeof(T)) || openedType.GetInterface(typeof(T).ToString()) != null) {
+                        try {
+                            var instance = Activator.CreateInstance(openedType, _ctor);
+                            typeInstances.Add((T)instance);
+                        }
+                        catch (Exception) {
+                        }
                     }
                 }
 
