@@ -13,8 +13,9 @@ namespace taltaTro.Tests
     internal static class TestSupport
     {
         /// <summary>
-        /// The damage logs use a dot as the decimal mark, which en-US reads as a thousands
-        /// separator; TailParser raises on pool threads.
+        /// The damage logs use a dot as the decimal mark; en-US reads a comma as a thousands
+        /// separator, so a parser that swaps dots for commas fails there. TailParser raises on
+        /// pool threads.
         /// </summary>
         public static void UseEnglishCulture()
         {
