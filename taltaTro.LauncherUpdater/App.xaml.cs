@@ -37,8 +37,7 @@ namespace taltaTro.LauncherUpdater
                 {
                     if (Path.GetExtension(directoryItem.Filename).ToLower().Equals(".update"))
                     {
-                        var filenameWithoutExtension = directoryItem.Filename;
-                        _updateLevel = filenameWithoutExtension.Extract("rev", ".").ToInt();
+                        _updateLevel = directoryItem.Filename.Extract("rev", ".").ToInt();
                         if (_updateLevel > _launcherSettings.UpdateLevel)
                         {
                             Update(directoryItem);

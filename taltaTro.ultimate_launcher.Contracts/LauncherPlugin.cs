@@ -8,7 +8,7 @@ using taltaTro.Hurricane.Media.Sound;
 
 namespace taltaTro.ultimate_launcher.Contracts
 {
-    #region Class Lancher Plugin
+    #region Class Launcher Plugin
 
     /// <summary>
     /// Base for every plugin: it relays host events into protected events and supplies temp-folder,

@@ -96,17 +96,17 @@ namespace taltaTro.Hurricane.Games.Neocron.Parser
 			var part1 = neocronTimeStamp.Extract(string.Empty, separator);
 			var part2 = neocronTimeStamp.Extract(part1 + separator, separator);
 			var part3 = neocronTimeStamp.Extract(part2 + separator, " ", part1.Length + separator.Length);
-			var part4 = neocronTimeStamp.Extract(" ", string.Empty);
+			var time = neocronTimeStamp.Extract(" ", string.Empty);
 
-			var part41 = part4.Extract(string.Empty, ":");
-			var part42 = part4.Extract(part41 + ":", string.Empty);
+			var hourText = time.Extract(string.Empty, ":");
+			var minuteText = time.Extract(hourText + ":", string.Empty);
 			// With an am/pm marker, "6:30 pm" becomes hour 18 and "12:10 am" hour 0.
-			var hour = int.Parse(part41);
-			if (part42.Contains("pm") || part42.Contains("am"))
-				hour = hour % 12 + (part42.Contains("pm") ? 12 : 0);
-			part42 = part42.Replace("pm", string.Empty).Replace("am", string.Empty);
+			var hour = int.Parse(hourText);
+			if (minuteText.Contains("pm") || minuteText.Contains("am"))
+				hour = hour % 12 + (minuteText.Contains("pm") ? 12 : 0);
+			minuteText = minuteText.Replace("pm", string.Empty).Replace("am", string.Empty);
 
-			return isEnglish ? new DateTime(int.Parse(part3), int.Parse(part1), int.Parse(part2), hour, int.Parse(part42), 0) : new DateTime(int.Parse(part3), int.Parse(part2), int.Parse(part1), hour, int.Parse(part42), 0);
+			return isEnglish ? new DateTime(int.Parse(part3), int.Parse(part1), int.Parse(part2), hour, int.Parse(minuteText), 0) : new DateTime(int.Parse(part3), int.Parse(part2), int.Parse(part1), hour, int.Parse(minuteText), 0);
 		}
 	}
 }

@@ -63,7 +63,7 @@ namespace taltaTro.Launcher.DragDrop
         private DragAdorner _dragAdorner;
         private AdornerLayer _adornerLayer;
 
-        #region ConstructorD
+        #region Constructor
 
         /// <summary>
         /// Initializes a new instance of ListViewDragManager and prepares the specified listView for drag&amp;drop operation
@@ -634,7 +634,7 @@ namespace taltaTro.Launcher.DragDrop
         }
 
 
-        #region ...
+        #region Drag and drop options
 
         /// <summary>
         /// Gets or sets a string that uniquely identifies this ListViewDragManager instance

@@ -34,7 +34,7 @@ namespace taltaTro.Launcher.NeocronIO
 
         #endregion
 
-        #region Intialization
+        #region Initialization
 
         /// <summary>
         /// Initializes the CharacterDamageLogger and ExternalDamageParser

@@ -37,8 +37,8 @@ namespace taltaTro.Launcher.NeocronIO
                 _interface = new NconInterface();
                 // A Windows Forms timer ticks every 1000 ms on the thread that created it, which
                 // must run a message loop.
-                var foo = new System.Windows.Forms.Timer { Interval = 1000 };
-                foo.Tick += (_, e) =>
+                var characterTimer = new System.Windows.Forms.Timer { Interval = 1000 };
+                characterTimer.Tick += (_, e) =>
                 {
                     // Any process whose name starts with "client", in any letter case, counts as
                     // the running game.
@@ -62,7 +62,7 @@ namespace taltaTro.Launcher.NeocronIO
                         }
                     }
                 };
-                foo.Enabled = true;
+                characterTimer.Enabled = true;
                 Logger.Debug("Initializing NCON... DONE");
             }
             catch (Exception exc)

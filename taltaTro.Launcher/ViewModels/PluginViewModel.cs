@@ -89,10 +89,10 @@ namespace taltaTro.Launcher.ViewModels
 
             foreach (Implant item in e.NewItems)
             {
-                var it = item.Tag as IISDirectoryItem;
+                var directoryItem = item.Tag as IISDirectoryItem;
                 try
                 {
-                    PluginManager.UnloadPlugin(Path.Combine(PluginManager.PluginPath, it.Filename));
+                    PluginManager.UnloadPlugin(Path.Combine(PluginManager.PluginPath, directoryItem.Filename));
                     WindowManager.MainViewModel.Update();
                 }
                 catch
@@ -100,8 +100,8 @@ namespace taltaTro.Launcher.ViewModels
                 }
                 try
                 {
-                    if (File.Exists(Path.Combine(PluginManager.PluginPath, it.Filename)))
-                        File.Delete(Path.Combine(PluginManager.PluginPath, it.Filename));
+                    if (File.Exists(Path.Combine(PluginManager.PluginPath, directoryItem.Filename)))
+                        File.Delete(Path.Combine(PluginManager.PluginPath, directoryItem.Filename));
                 }
                 catch
                 {
@@ -123,12 +123,12 @@ namespace taltaTro.Launcher.ViewModels
 
         private void InitializeDownload(Implant item)
         {
-            var it = item.Tag as IISDirectoryItem;
+            var directoryItem = item.Tag as IISDirectoryItem;
             var client = new WebClient();
             client.DownloadProgressChanged += WebClientDownloadProgressChanged;
             client.DownloadFileCompleted += WebClientDownloadFileCompleted;
-            var pluginFile = Path.Combine(PluginManager.PluginPath, it.Filename);
-            client.DownloadFileAsync(new Uri(it.Url + it.Filename), pluginFile, pluginFile);
+            var pluginFile = Path.Combine(PluginManager.PluginPath, directoryItem.Filename);
+            client.DownloadFileAsync(new Uri(directoryItem.Url + directoryItem.Filename), pluginFile, pluginFile);
 
         }
 
