@@ -142,29 +142,29 @@ namespace taltaTro.Hurricane.Games.Neocron.NCON
 
 				switch (answer.Type)
 				{
-					case 1: //Information.SERVER:
+					case (short)Information.SERVER:
 						_characterInformation.Server = answer.Str;
 						break;
-					case 2: //Information.CHARNAME:
+					case (short)Information.CHARNAME:
 						_characterInformation.Name = answer.Str;
 						break;
-					case 3: //Information.ZONE:
+					case (short)Information.ZONE:
 						_characterInformation.Zone = answer.Str;
 						break;
-					case 4: //Information.FACTION:
+					case (short)Information.FACTION:
 						_characterInformation.Faction = answer.Str;
 						break;
-					case 5: //Information.RANK:
+					case (short)Information.RANK:
 						_characterInformation.Rank = answer.Str;
 						break;
-					case 6: //Information.CLANNAME:
+					case (short)Information.CLANNAME:
 						_characterInformation.ClanName = answer.Str;
 						break;
-					case 7: //Information.CLANSHORTNAME:
+					case (short)Information.CLANSHORTNAME:
 						_characterInformation.ClanShortName = answer.Str;
 						break;
-					// Type 9 has no case and is dropped.
-					case 8: //Information.CLANLEVEL:
+					// CHARCLASS has no case and is dropped.
+					case (short)Information.CLANLEVEL:
 						_characterInformation.ClanLevel = answer.Str;
 						break;
 
