@@ -87,7 +87,7 @@ namespace taltaTro.Hurricane.Media.Sound
 			if (dependencyObject == null) { return; }
 			// Invoke blocks the caller until the action finishes on the element's thread; a null
 			// element turns the call into a no-op.
-			dependencyObject.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(action));
+			dependencyObject.Dispatcher.Invoke(DispatcherPriority.Normal, action);
 		}
 
 		public bool TryPlay(string url)

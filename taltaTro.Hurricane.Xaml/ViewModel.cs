@@ -81,14 +81,12 @@ namespace taltaTro.Hurricane.Xaml
             {
                 body = (body as LambdaExpression).Body;
             }
-            string propName;
             switch (body.NodeType)
             {
                 case ExpressionType.MemberAccess:
                     // Only the last member name is used: x => x.Name gives "Name", and x => x.A.B
                     // gives "B".
-                    propName = (body as System.Linq.Expressions.MemberExpression).Member.Name;
-                    Notify(propName);
+                    Notify((body as MemberExpression).Member.Name);
                     break;
                 default:
                     // Any body other than a member access, such as a method call or a constant,

@@ -29,7 +29,6 @@ namespace taltaTro.Hurricane.Games.Neocron.Parser
 		{
 			_characterName = characterName;
 			_logPath = logPath;
-			_characterName = characterName;
 			ChangeCharacter(characterName);
 		}
 

@@ -42,7 +42,7 @@ namespace taltaTro.Hurricane.Games.Neocron.Parser
 			var result = new List<LauncherNewsItem>();
 
 			// Bytes are decoded with the system ANSI code page, not UTF-8.
-			var content = System.Text.Encoding.Default.GetString(stream);
+			var content = Encoding.Default.GetString(stream);
 
 			var contentDiv = content.Extract("<div class='newshl'>", "</body>");
 			var newsSplitter = contentDiv.Split(new[] { "</div><div class='newshl'>" }, contentDiv.Length, StringSplitOptions.None);

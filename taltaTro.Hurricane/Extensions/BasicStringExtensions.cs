@@ -15,10 +15,9 @@ namespace taltaTro.Hurricane.Extensions
             var returnString = string.Empty;
             foreach (var s in thisString)
             {
-                var s1 = s;
-                if (string.IsNullOrEmpty(s1)) continue;
+                if (string.IsNullOrEmpty(s)) continue;
 
-                returnString += s1 + separator;
+                returnString += s + separator;
             }
             return returnString;
         }

@@ -52,7 +52,7 @@ namespace taltaTro.Launcher.ViewModels
             set
             {
                 _activatedPlugin = value;
-                Notify(x => ActivatedPlugin);
+                Notify(x => x.ActivatedPlugin);
             }
         }
 

@@ -14,8 +14,7 @@ namespace taltaTro.Hurricane.Net.Web
 
         protected override void ParseStream(string url, string stringStream, List<IISDirectoryItem> directoryItems)
         {
-            var data = stringStream;
-            foreach (var item in data.Split(new[] { "</A><br>" }, StringSplitOptions.None))
+            foreach (var item in stringStream.Split(new[] { "</A><br>" }, StringSplitOptions.None))
             {
                 var itemHref = item.Extract("<A HREF=\"", "\"");
                 if (!itemHref.Contains("/")) continue;
