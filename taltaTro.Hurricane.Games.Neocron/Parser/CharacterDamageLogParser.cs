@@ -80,64 +80,64 @@ namespace taltaTro.Hurricane.Games.Neocron.Parser
 
 			foreach (var splitData in data.Split('\n'))
 			{
-				var dataSplitter = splitData;
+				var line = splitData;
 				// The prefix test ignores case, but Replace only strips the upper-case form, so a
 				// mixed-case prefix stays in the text.
 				if (splitData.Left(17).ToLower() == "Character System:".ToLower())
 				{
-					dataSplitter = splitData.Replace("Character System:".ToUpper(), "");
+					line = splitData.Replace("Character System:".ToUpper(), "");
 
 					// Acceleration and Speed end at a space and the target values at a comma; the
 					// rest read to the end of the line.
-					characterSystem.Acceleration = GetCharacterSystemValue(dataSplitter, "Acceleration", " ");
-					characterSystem.Speed = GetCharacterSystemValue(dataSplitter, "Speed", " ");
-					characterSystem.Jump = GetCharacterSystemValue(dataSplitter, "Jump");
-					characterSystem.PsiPool = GetCharacterSystemValue(dataSplitter, "PsiPool");
-					characterSystem.StaminaPool = GetCharacterSystemValue(dataSplitter, "StaminaPool");
-					characterSystem.StaminaGain = GetCharacterSystemValue(dataSplitter, "StaminaGain");
-					characterSystem.PsiGain = GetCharacterSystemValue(dataSplitter, "PsiGain");
+					characterSystem.Acceleration = GetCharacterSystemValue(line, "Acceleration", " ");
+					characterSystem.Speed = GetCharacterSystemValue(line, "Speed", " ");
+					characterSystem.Jump = GetCharacterSystemValue(line, "Jump");
+					characterSystem.PsiPool = GetCharacterSystemValue(line, "PsiPool");
+					characterSystem.StaminaPool = GetCharacterSystemValue(line, "StaminaPool");
+					characterSystem.StaminaGain = GetCharacterSystemValue(line, "StaminaGain");
+					characterSystem.PsiGain = GetCharacterSystemValue(line, "PsiGain");
 
-					characterSystem.MinTarget = GetCharacterSystemValue(dataSplitter, "MinTarget", ",");
-					characterSystem.MaxTarget = GetCharacterSystemValue(dataSplitter, "MaxTarget", ",");
-					characterSystem.TargetSpeed = GetCharacterSystemValue(dataSplitter, "TargetSpeed");
+					characterSystem.MinTarget = GetCharacterSystemValue(line, "MinTarget", ",");
+					characterSystem.MaxTarget = GetCharacterSystemValue(line, "MaxTarget", ",");
+					characterSystem.TargetSpeed = GetCharacterSystemValue(line, "TargetSpeed");
 				}
 
-				if (dataSplitter.ToUpper().Contains(" TARGET "))
+				if (line.ToUpper().Contains(" TARGET "))
 				{
 					// The log uses a dot as the decimal mark whatever the culture.
-					characterDamage.Modification = float.Parse(dataSplitter.Extract("Damage: ", " Target"), CultureInfo.InvariantCulture);
-					characterDamage.Kind = dataSplitter.Extract("Target ", " HitZone");
+					characterDamage.Modification = float.Parse(line.Extract("Damage: ", " Target"), CultureInfo.InvariantCulture);
+					characterDamage.Kind = line.Extract("Target ", " HitZone");
 					// Expected shape: "Damage: -7.80 Target healthBarHWB,HealthBar HitZone 0 -
 					// Damage: 3.31" gives -7.80, the kind text and zone 0.
-					characterDamage.Target = int.Parse(dataSplitter.Extract("HitZone ", " -"));
+					characterDamage.Target = int.Parse(line.Extract("HitZone ", " -"));
 
 					//"Damage: -7.80 Target healthBarHWB,HealthBar HitZone 0 - Damage: 3.31"
 				}
-				if (dataSplitter.ToUpper().Contains("BY PSI"))
+				if (line.ToUpper().Contains("BY PSI"))
 				{
-					characterDamage.Psi.Damage = float.Parse(dataSplitter.Extract("Damage: ", " ("), CultureInfo.InvariantCulture);
-					characterDamage.Psi.Reduction = float.Parse(dataSplitter.Extract("Reduction: ", " -"), CultureInfo.InvariantCulture);
-					characterDamage.Psi.Percentage = float.Parse(dataSplitter.Extract("- ", " Percentage"), CultureInfo.InvariantCulture);
+					characterDamage.Psi.Damage = float.Parse(line.Extract("Damage: ", " ("), CultureInfo.InvariantCulture);
+					characterDamage.Psi.Reduction = float.Parse(line.Extract("Reduction: ", " -"), CultureInfo.InvariantCulture);
+					characterDamage.Psi.Percentage = float.Parse(line.Extract("- ", " Percentage"), CultureInfo.InvariantCulture);
 				}
-				if (dataSplitter.ToUpper().Contains("BY SHIELD"))
+				if (line.ToUpper().Contains("BY SHIELD"))
 				{
-					characterDamage.Shield.Damage = float.Parse(dataSplitter.Extract("Damage: ", " ("), CultureInfo.InvariantCulture);
-					characterDamage.Shield.Reduction = float.Parse(dataSplitter.Extract("Reduction: ", " -"), CultureInfo.InvariantCulture);
-					characterDamage.Shield.Percentage = float.Parse(dataSplitter.Extract("- ", " Percentage"), CultureInfo.InvariantCulture);
-				}
-
-				if (dataSplitter.ToUpper().Contains("BY PLAYER ARMOR"))
-				{
-					characterDamage.Armor.Damage = float.Parse(dataSplitter.Extract("Damage: ", " ("), CultureInfo.InvariantCulture);
-					characterDamage.Armor.Reduction = float.Parse(dataSplitter.Extract("Reduction: ", " -"), CultureInfo.InvariantCulture);
-					characterDamage.Armor.Percentage = float.Parse(dataSplitter.Extract("- ", " Percentage"), CultureInfo.InvariantCulture);
+					characterDamage.Shield.Damage = float.Parse(line.Extract("Damage: ", " ("), CultureInfo.InvariantCulture);
+					characterDamage.Shield.Reduction = float.Parse(line.Extract("Reduction: ", " -"), CultureInfo.InvariantCulture);
+					characterDamage.Shield.Percentage = float.Parse(line.Extract("- ", " Percentage"), CultureInfo.InvariantCulture);
 				}
 
-				if (dataSplitter.ToUpper().Contains("BY PLAYER SKILLS"))
+				if (line.ToUpper().Contains("BY PLAYER ARMOR"))
 				{
-					characterDamage.Skill.Damage = float.Parse(dataSplitter.Extract("Damage: ", " ("), CultureInfo.InvariantCulture);
-					characterDamage.Skill.Reduction = float.Parse(dataSplitter.Extract("Reduction: ", " -"), CultureInfo.InvariantCulture);
-					characterDamage.Skill.Percentage = float.Parse(dataSplitter.Extract("- ", " Percentage"), CultureInfo.InvariantCulture);
+					characterDamage.Armor.Damage = float.Parse(line.Extract("Damage: ", " ("), CultureInfo.InvariantCulture);
+					characterDamage.Armor.Reduction = float.Parse(line.Extract("Reduction: ", " -"), CultureInfo.InvariantCulture);
+					characterDamage.Armor.Percentage = float.Parse(line.Extract("- ", " Percentage"), CultureInfo.InvariantCulture);
+				}
+
+				if (line.ToUpper().Contains("BY PLAYER SKILLS"))
+				{
+					characterDamage.Skill.Damage = float.Parse(line.Extract("Damage: ", " ("), CultureInfo.InvariantCulture);
+					characterDamage.Skill.Reduction = float.Parse(line.Extract("Reduction: ", " -"), CultureInfo.InvariantCulture);
+					characterDamage.Skill.Percentage = float.Parse(line.Extract("- ", " Percentage"), CultureInfo.InvariantCulture);
 				}
 
 				// A Modification of exactly 0 counts as Heal, but such results are never raised.
@@ -145,7 +145,7 @@ namespace taltaTro.Hurricane.Games.Neocron.Parser
 
 				// Each "Results of this target" line raises the state gathered so far; the same
 				// objects are raised again after the loop.
-				if (dataSplitter.ToUpper().Contains("Results of this target".ToUpper()))
+				if (line.ToUpper().Contains("Results of this target".ToUpper()))
 				{
 					if (OnCharDamageLogUpdate != null && characterDamage.Modification != 0)
 						OnCharDamageLogUpdate(new CharacterDamageInformation(_characterName, characterDamage, characterSystem));
