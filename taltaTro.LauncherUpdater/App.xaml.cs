@@ -22,7 +22,6 @@ namespace taltaTro.LauncherUpdater
         private readonly List<KeyValuePair<int, string>> _downloadedUpdateFiles = new List<KeyValuePair<int, string>>();
         private readonly LauncherSettings _launcherSettings;
         private readonly int _updateLevel;
-        private bool _isUpdating;
         private int _pendingUpdates;
         private bool _updateFailed;
 
@@ -57,7 +56,7 @@ namespace taltaTro.LauncherUpdater
         {
             try
             {
-                if(_isUpdating) return;
+                if(_pendingUpdates > 0) return;
 
                 //Start LauncherHost
                 const string launcherHostFileName = "LauncherHost.exe";
@@ -86,7 +85,6 @@ namespace taltaTro.LauncherUpdater
         {
             try
             {
-                _isUpdating = true;
                 _pendingUpdates++;
 
                 _splashScreen.Show();
@@ -107,7 +105,7 @@ namespace taltaTro.LauncherUpdater
             catch (Exception)
             {
                 _updateFailed = true;
-                _isUpdating = --_pendingUpdates > 0;
+                _pendingUpdates--;
             }
         }
 
@@ -142,8 +140,6 @@ namespace taltaTro.LauncherUpdater
                     _launcherSettings.UpdateLevel = _downloadedUpdateFiles.Max(update => update.Key);
                     _launcherSettings.Save();
                 }
-
-                _isUpdating = false;
 
                 StartLauncher();
 
